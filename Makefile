@@ -1,0 +1,19 @@
+# make test: builds the ESC_SDK stand-in and both parts, then runs the tests under Xvfb.
+# make run:  builds, then starts 001_CSharp's window, printing to ESC_SDK_USB.
+STUBS := $(CURDIR)/stubs
+export LD_LIBRARY_PATH := $(STUBS)$(if $(LD_LIBRARY_PATH),:$(LD_LIBRARY_PATH))
+ESC_SDK_USB ?= $(CURDIR)/printed.bin
+
+build:
+	$(MAKE) -C stubs
+	dotnet build 001_CSharp/CSharp.csproj
+	dotnet build tests/Tests.csproj
+
+test: build
+	xvfb-run -a dotnet test tests/Tests.csproj --no-build
+
+run: build
+	touch "$(ESC_SDK_USB)"
+	ESC_SDK_USB="$(ESC_SDK_USB)" mono 001_CSharp/bin/Debug/net48/CSharp.exe
+
+.PHONY: build test run
