@@ -9,8 +9,9 @@ build:
 	dotnet build 001_CSharp/CSharp.csproj
 	dotnet build tests/Tests.csproj
 
+# nursery-canaries puts guard bytes after each new object, so a native read past an array shows.
 test: build
-	xvfb-run -a dotnet test tests/Tests.csproj --no-build
+	MONO_GC_DEBUG=nursery-canaries xvfb-run -a dotnet test tests/Tests.csproj --no-build
 
 run: build
 	touch "$(ESC_SDK_USB)"

@@ -9,6 +9,7 @@
 #include <iconv.h>
 #include <stdarg.h>
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
@@ -184,4 +185,363 @@ int PortClose(int h)
     close(p->fd);
     p->fd = -1;
     return E_SUCCESS;
+}
+
+/* Sends the count bytes given, checked by the caller, as one command. */
+static int cmd(int h, int count, ...)
+{
+    struct printer *p = get(h);
+    unsigned char d[16];
+    va_list ap;
+    int i;
+    if (!p)
+        return E_BAD_HANDLE;
+    va_start(ap, count);
+    for (i = 0; i < count; i++)
+        d[i] = (unsigned char)va_arg(ap, int);
+    va_end(ap);
+    return out(p, d, (size_t)count);
+}
+
+#define IN(v, lo, hi) ((v) >= (lo) && (v) <= (hi))
+#define CHECK(ok) do { if (!get(h)) return E_BAD_HANDLE; if (!(ok)) return E_INVALID_PARAMETER; } while (0)
+
+/* Appends the text in the handle's current encoding and sends the whole command. */
+static int send_text(struct printer *p, struct buf *b, const uint16_t *text)
+{
+    if (convert(text, p->encoding, b)) {
+        free(b->p);
+        return E_INVALID_PARAMETER;
+    }
+    return send_buf(p, b);
+}
+
+int PrinterInitialize(int h)
+{
+    int r = cmd(h, 2, 27, '@');
+    if (r == E_SUCCESS)
+        get(h)->encoding = "GB18030";
+    return r;
+}
+
+int FeedLine(int h, int n)
+{
+    CHECK(IN(n, 0, 255));
+    return cmd(h, 3, 27, 'd', n);
+}
+
+int SetAlign(int h, int a)
+{
+    CHECK(IN(a, 0, 2));
+    return cmd(h, 3, 27, 'a', a);
+}
+
+int PrintText(int h, const uint16_t *text, int align, int attr, int size)
+{
+    struct buf b = {0};
+    CHECK(text && IN(align, 0, 2) && IN(attr, 0, 7) && IN(size, 0, 0x77) && (size & 0x0f) <= 7);
+    putv(&b, 15, 27, 'a', align, 27, 'E', attr & 1, 27, '-', attr & 2 ? 1 : 0,
+         29, 'B', attr & 4 ? 1 : 0, 29, '!', size);
+    return send_text(get(h), &b, text);
+}
+
+int PrintTextS(int h, const uint16_t *text)
+{
+    struct buf b = {0};
+    CHECK(text);
+    return send_text(get(h), &b, text);
+}
+
+int SetTextBold(int h, int bold)
+{
+    CHECK(IN(bold, 0, 1));
+    return cmd(h, 3, 27, 'E', bold);
+}
+
+int SetTextFont(int h, int font)
+{
+    CHECK(IN(font, 0, 1));
+    return cmd(h, 3, 27, 'M', font);
+}
+
+int SetCodePage(int h, int cp, int type)
+{
+    static const struct { int cp; const char *encoding; } pages[] = {
+        {0, "CP437//TRANSLIT"}, {2, "CP850//TRANSLIT"}, {16, "CP1252//TRANSLIT"},
+        {17, "CP866//TRANSLIT"}, {19, "CP858//TRANSLIT"},
+    };
+    const char *encoding = NULL;
+    size_t i;
+    int r;
+    for (i = 0; i < sizeof pages / sizeof pages[0]; i++)
+        if (pages[i].cp == cp)
+            encoding = pages[i].encoding;
+    CHECK(type == 1 || (type == 0 && encoding));
+    r = type == 1 ? cmd(h, 2, 28, '&') : cmd(h, 5, 28, '.', 27, 't', cp);
+    if (r == E_SUCCESS)
+        get(h)->encoding = type == 1 ? "GB18030" : encoding;
+    return r;
+}
+
+int SetInternationalCharacter(int h, int n)
+{
+    CHECK(IN(n, 0, 17));
+    return cmd(h, 3, 27, 'R', n);
+}
+
+int SetHorizontalAndVerticalMotionUnits(int h, int x, int y)
+{
+    CHECK(IN(x, 0, 255) && IN(y, 0, 255));
+    return cmd(h, 4, 29, 'P', x, y);
+}
+
+int SetPrintSpeed(int h, int speed)
+{
+    CHECK(IN(speed, 1, 9));
+    return cmd(h, 7, 29, '(', 'K', 2, 0, 50, speed);
+}
+
+int PrintBarCode(int h, int type, const uint16_t *data, int w, int height, int align, int hri)
+{
+    struct buf b = {0};
+    int i, n = data ? u16len(data) : 0;
+    CHECK(IN(type, 65, 73) && IN(w, 2, 6) && IN(height, 1, 255) && IN(align, 0, 2) && IN(hri, 0, 3) && IN(n, 1, 255));
+    for (i = 0; i < n; i++)
+        if (data[i] > 127)
+            return E_INVALID_PARAMETER;
+    putv(&b, 14, 27, 'a', align, 29, 'w', w, 29, 'h', height, 29, 'H', hri, 29, 'k');
+    putv(&b, 2, type, n);
+    for (i = 0; i < n; i++)
+        putv(&b, 1, data[i]);
+    return send_buf(get(h), &b);
+}
+
+/* The QR code's GS ( k sequence for data of n bytes: model 2, module size w, error level err. */
+static void qr(struct buf *b, const void *data, int n, int w, int err)
+{
+    putv(b, 9, 29, '(', 'k', 4, 0, 49, 65, 50, 0);
+    putv(b, 8, 29, '(', 'k', 3, 0, 49, 67, w);
+    putv(b, 8, 29, '(', 'k', 3, 0, 49, 69, err);
+    putv(b, 8, 29, '(', 'k', (n + 3) & 255, (n + 3) >> 8, 49, 80, 48);
+    put(b, data, (size_t)n);
+    putv(b, 8, 29, '(', 'k', 3, 0, 49, 81, 48);
+}
+
+int PrintSymbol(int h, int type, const uint16_t *data, int err, int w, int height, int align)
+{
+    struct buf b = {0}, d = {0};
+    CHECK(data && ((type == 101 && IN(err, 48, 51) && IN(w, 1, 16)) ||
+                   (type == 100 && IN(err, 48, 56) && IN(w, 2, 8) && IN(height, 2, 8))));
+    if (convert(data, get(h)->encoding, &d) || d.n + 3 > 65535) {
+        free(d.p);
+        return E_INVALID_PARAMETER;
+    }
+    putv(&b, 3, 27, 'a', align);
+    if (type == 101) {
+        qr(&b, d.p, (int)d.n, w, err);
+    } else {
+        putv(&b, 8, 29, '(', 'k', 3, 0, 48, 67, w);
+        putv(&b, 8, 29, '(', 'k', 3, 0, 48, 68, height);
+        putv(&b, 9, 29, '(', 'k', 4, 0, 48, 69, 48, err);
+        putv(&b, 8, 29, '(', 'k', (int)(d.n + 3) & 255, (int)(d.n + 3) >> 8, 48, 80, 48);
+        put(&b, d.p, d.n);
+        putv(&b, 8, 29, '(', 'k', 3, 0, 48, 81, 48);
+    }
+    free(d.p);
+    return send_buf(get(h), &b);
+}
+
+/* The smallest QR version (1..10) whose byte capacity at level L holds n bytes. */
+static int qr_version(int n)
+{
+    static const int capacity[] = {17, 32, 53, 78, 106, 134, 154, 192, 230, 271};
+    int v = 1;
+    while (capacity[v - 1] < n)
+        v++;
+    return v;
+}
+
+int PrintTwoQRCode(int h, const char *d1, int w1, int x1, int y1, const char *d2, int w2, int x2, int y2)
+{
+    struct buf b = {0};
+    int n1 = d1 ? (int)strlen(d1) : 0, n2 = d2 ? (int)strlen(d2) : 0, h1, h2, height;
+    CHECK(IN(n1, 1, 271) && IN(n2, 1, 271) && IN(w1, 1, 16) && IN(w2, 1, 16) &&
+          IN(x1, 0, 65535) && IN(y1, 0, 65535) && IN(x2, 0, 65535) && IN(y2, 0, 65535));
+    h1 = y1 + (17 + 4 * qr_version(n1)) * w1;
+    h2 = y2 + (17 + 4 * qr_version(n2)) * w2;
+    height = h1 > h2 ? h1 : h2;
+    if (height > 65535)
+        return E_INVALID_PARAMETER;
+    putv(&b, 12, 27, 'L', 27, 'W', 0, 0, 0, 0, 576 & 255, 576 >> 8, height & 255, height >> 8);
+    putv(&b, 8, 27, '$', x1 & 255, x1 >> 8, 29, '$', y1 & 255, y1 >> 8);
+    qr(&b, d1, n1, w1, 48);
+    putv(&b, 8, 27, '$', x2 & 255, x2 >> 8, 29, '$', y2 & 255, y2 >> 8);
+    qr(&b, d2, n2, w2, 48);
+    putv(&b, 1, 12);
+    return send_buf(get(h), &b);
+}
+
+int SelectPageMode(int h)
+{
+    return cmd(h, 2, 27, 'L');
+}
+
+int SelectStandardMode(int h)
+{
+    return cmd(h, 2, 27, 'S');
+}
+
+int SetPrintAreaInPageMode(int h, int x, int y, int w, int height)
+{
+    CHECK(IN(x, 0, 65535) && IN(y, 0, 65535) && IN(w, 1, 65535) && IN(height, 1, 65535));
+    return cmd(h, 10, 27, 'W', x & 255, x >> 8, y & 255, y >> 8, w & 255, w >> 8, height & 255, height >> 8);
+}
+
+int SelectPrintDirectionInPageMode(int h, int d)
+{
+    CHECK(IN(d, 0, 3));
+    return cmd(h, 3, 27, 'T', d);
+}
+
+int SetAbsolutePrintPosition(int h, int pos)
+{
+    CHECK(IN(pos, 0, 65535));
+    return cmd(h, 4, 27, '$', pos & 255, pos >> 8);
+}
+
+int SetAbsoluteVerticalPrintPositionInPageMode(int h, int pos)
+{
+    CHECK(IN(pos, 0, 65535));
+    return cmd(h, 4, 29, '$', pos & 255, pos >> 8);
+}
+
+int PrintDataInPageMode(int h)
+{
+    return cmd(h, 2, 27, 12);
+}
+
+int PrintAndReturnStandardMode(int h)
+{
+    return cmd(h, 1, 12);
+}
+
+int CancelPrintDataInPageMode(int h)
+{
+    return cmd(h, 1, 24);
+}
+
+int PositionNextLabel(int h)
+{
+    return cmd(h, 2, 29, 12);
+}
+
+/* A BMP file read into dots: dot[y * w + x] is 1 where the pixel is black, rows top to bottom. */
+struct image {
+    int w, h;
+    unsigned char *dot;
+};
+
+static uint32_t le(const unsigned char *p, int n)
+{
+    uint32_t v = 0;
+    while (n-- > 0)
+        v = v << 8 | p[n];
+    return v;
+}
+
+static int black(const unsigned char *bgr)
+{
+    return (299 * bgr[2] + 587 * bgr[1] + 114 * bgr[0]) / 1000 < 128;
+}
+
+/* Reads an uncompressed BMP of 1, 8, 24 or 32 bits a pixel; E_FILE for anything else. */
+static int load_bmp(const uint16_t *path, struct image *im)
+{
+    struct buf name = {0}, f = {0};
+    unsigned char chunk[4096], *d;
+    size_t got;
+    long w, h, bpp, stride, palette, colours, x, y;
+    FILE *fp = NULL;
+    int r = E_FILE;
+    im->dot = NULL;
+    if (path && convert(path, "UTF-8", &name) == 0) {
+        put(&name, "", 1);
+        fp = fopen((char *)name.p, "rb");
+    }
+    free(name.p);
+    if (!fp)
+        return E_FILE;
+    while ((got = fread(chunk, 1, sizeof chunk, fp)) > 0)
+        put(&f, chunk, got);
+    fclose(fp);
+    d = f.p;
+    if (f.n < 54 || d[0] != 'B' || d[1] != 'M' || le(d + 30, 4) != 0)
+        goto done;
+    w = (int32_t)le(d + 18, 4);
+    h = (int32_t)le(d + 22, 4);
+    bpp = le(d + 28, 2);
+    colours = le(d + 46, 4) ? (long)le(d + 46, 4) : 1L << (bpp < 16 ? bpp : 0);
+    palette = 14 + (long)le(d + 14, 4);
+    stride = (w * bpp + 31) / 32 * 4;
+    if ((bpp != 1 && bpp != 8 && bpp != 24 && bpp != 32) || w < 1 || w > 65535 || h == 0 || h < -65535 || h > 65535 ||
+        (long)le(d + 10, 4) + stride * labs(h) > (long)f.n || (bpp <= 8 && palette + 4 * colours > (long)f.n))
+        goto done;
+    im->w = (int)w;
+    im->h = (int)labs(h);
+    im->dot = malloc((size_t)(im->w * im->h));
+    for (y = 0; y < im->h; y++) {
+        const unsigned char *row = d + le(d + 10, 4) + stride * (h > 0 ? im->h - 1 - y : y);
+        for (x = 0; x < w; x++) {
+            const unsigned char *px = row + x * bpp / 8;
+            long i = bpp == 1 ? (row[x / 8] >> (7 - x % 8)) & 1 : bpp == 8 ? row[x] : -1;
+            if (i >= colours) {
+                free(im->dot);
+                im->dot = NULL;
+                goto done;
+            }
+            im->dot[y * w + x] = (unsigned char)black(i < 0 ? px : d + palette + 4 * i);
+        }
+    }
+    r = E_SUCCESS;
+done:
+    free(f.p);
+    return r;
+}
+
+/* Raster data of every step-th pixel and row: rows top to bottom, most significant bit leftmost. */
+static void raster(const struct image *im, int step, struct buf *b, int *w, int *h)
+{
+    int x, y;
+    *w = (im->w + step - 1) / step;
+    *h = (im->h + step - 1) / step;
+    for (y = 0; y < *h; y++) {
+        for (x = 0; x < *w; x += 8) {
+            unsigned char c = 0;
+            int k;
+            for (k = 0; k < 8 && x + k < *w; k++)
+                c |= (unsigned char)(im->dot[y * step * im->w + (x + k) * step] << (7 - k));
+            put(b, &c, 1);
+        }
+    }
+}
+
+int PrintImage(int h, const uint16_t *path, int scale)
+{
+    struct image im;
+    struct buf b = {0};
+    int w, height, r;
+    CHECK(IN(scale, 0, 2));
+    r = load_bmp(path, &im);
+    if (r)
+        return r;
+    putv(&b, 4, 29, 'v', '0', scale == 2 ? 3 : 0);
+    putv(&b, 4, 0, 0, 0, 0);
+    raster(&im, scale == 1 ? 2 : 1, &b, &w, &height);
+    free(im.dot);
+    w = (w + 7) / 8;
+    b.p[4] = (unsigned char)(w & 255);
+    b.p[5] = (unsigned char)(w >> 8);
+    b.p[6] = (unsigned char)(height & 255);
+    b.p[7] = (unsigned char)(height >> 8);
+    return send_buf(get(h), &b);
 }

@@ -455,14 +455,14 @@ namespace ESC_VB.Demo.Printer
         }
 
         /// <summary>
-        /// The text is encoded as UTF-16 little-endian, two bytes per char: "AB" becomes 4 bytes.
-        /// No terminating zero is appended and no length is passed, so the native side must work
-        /// out where the data ends by itself.
+        /// The text is encoded as UTF-16 little-endian, two bytes per char, and a terminating zero
+        /// char is appended: "AB" becomes 6 bytes. No length is passed, so the native side reads
+        /// up to that zero.
         /// </summary>
         public int DemoPrintText(string text, int alignment, int attribute, int textsize)
         {
             Byte[] byteText;
-            byteText = System.Text.Encoding.Unicode.GetBytes(text);
+            byteText = System.Text.Encoding.Unicode.GetBytes(text + "\0");
 
             return PrintText(printer, byteText, alignment, attribute, textsize);
         }
@@ -474,7 +474,7 @@ namespace ESC_VB.Demo.Printer
         public int DemoPrintTextS(string text)
         {
             Byte[] byteText;
-            byteText = System.Text.Encoding.Unicode.GetBytes(text);
+            byteText = System.Text.Encoding.Unicode.GetBytes(text + "\0");
 
             return PrintTextS(printer, byteText);
         }
