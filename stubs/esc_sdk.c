@@ -545,3 +545,148 @@ int PrintImage(int h, const uint16_t *path, int scale)
     b.p[7] = (unsigned char)(height >> 8);
     return send_buf(get(h), &b);
 }
+
+/* Column data: width and height padded to multiples of 8, column by column from the left, each
+ * column's bytes from the top, most significant bit topmost. */
+static void columns(const struct image *im, struct buf *b)
+{
+    int x, y, k;
+    for (x = 0; x < (im->w + 7) / 8 * 8; x++) {
+        for (y = 0; y < im->h; y += 8) {
+            unsigned char c = 0;
+            for (k = 0; k < 8 && y + k < im->h && x < im->w; k++)
+                c |= (unsigned char)(im->dot[(y + k) * im->w + x] << (7 - k));
+            put(b, &c, 1);
+        }
+    }
+}
+
+/* GS 8 L p1..p4, then head with x and y in dots filled in at head[6..9], then the raster. */
+static int define_raster(int h, const uint16_t *path, unsigned char *head, int headlen)
+{
+    struct image im;
+    struct buf b = {0}, r = {0};
+    int w, height, p, e;
+    if (!get(h))
+        return E_BAD_HANDLE;
+    e = load_bmp(path, &im);
+    if (e)
+        return e;
+    raster(&im, 1, &r, &w, &height);
+    free(im.dot);
+    head[6] = (unsigned char)(w & 255);
+    head[7] = (unsigned char)(w >> 8);
+    head[8] = (unsigned char)(height & 255);
+    head[9] = (unsigned char)(height >> 8);
+    p = headlen + (int)r.n;
+    putv(&b, 7, 29, '8', 'L', p & 255, p >> 8 & 255, p >> 16 & 255, p >> 24 & 255);
+    put(&b, head, (size_t)headlen);
+    put(&b, r.p, r.n);
+    free(r.p);
+    return send_buf(get(h), &b);
+}
+
+static int define_keyed(int h, const uint16_t *path, int fn, int kc1, int kc2)
+{
+    unsigned char head[] = {48, (unsigned char)fn, 48, (unsigned char)kc1, (unsigned char)kc2, 1, 0, 0, 0, 0, 49};
+    CHECK(IN(kc1, 32, 126) && IN(kc2, 32, 126));
+    return define_raster(h, path, head, sizeof head);
+}
+
+static int print_keyed(int h, int fn, int kc1, int kc2)
+{
+    CHECK(IN(kc1, 32, 126) && IN(kc2, 32, 126));
+    return cmd(h, 11, 29, '(', 'L', 6, 0, 48, fn, kc1, kc2, 1, 1);
+}
+
+int DefineNVImage(int h, const uint16_t *path, unsigned char kc1, unsigned char kc2)
+{
+    return define_keyed(h, path, 67, kc1, kc2);
+}
+
+int PrintNVImage(int h, unsigned char kc1, unsigned char kc2)
+{
+    return print_keyed(h, 69, kc1, kc2);
+}
+
+int DefineDownloadedImage(int h, const uint16_t *path, unsigned char kc1, unsigned char kc2)
+{
+    return define_keyed(h, path, 83, kc1, kc2);
+}
+
+int PrintDownloadedImage(int h, unsigned char kc1, unsigned char kc2)
+{
+    return print_keyed(h, 85, kc1, kc2);
+}
+
+int DefineBufferedImage(int h, const uint16_t *path)
+{
+    unsigned char head[] = {48, 112, 48, 1, 1, 49, 0, 0, 0, 0};
+    return define_raster(h, path, head, sizeof head);
+}
+
+int PrintBufferedImage(int h)
+{
+    return cmd(h, 7, 29, '(', 'L', 2, 0, 48, 50);
+}
+
+int DeleteAllNVImages(int h)
+{
+    return cmd(h, 10, 29, '(', 'L', 5, 0, 48, 65, 67, 76, 82);
+}
+
+int DefineNVImageCompatible(int h, const uint16_t **paths, int n)
+{
+    struct buf b = {0};
+    int i;
+    CHECK(paths && IN(n, 1, 255));
+    putv(&b, 3, 28, 'q', n);
+    for (i = 0; i < n; i++) {
+        struct image im;
+        int x, y;
+        if (load_bmp(paths[i], &im)) {
+            free(b.p);
+            return E_FILE;
+        }
+        x = (im.w + 7) / 8;
+        y = (im.h + 7) / 8;
+        putv(&b, 4, x & 255, x >> 8, y & 255, y >> 8);
+        columns(&im, &b);
+        free(im.dot);
+    }
+    return send_buf(get(h), &b);
+}
+
+int PrintNVImageCompatible(int h, int no, int scale)
+{
+    CHECK(IN(no, 1, 255) && (scale == 0 || scale == 2));
+    return cmd(h, 4, 28, 'p', no, scale == 2 ? 3 : 0);
+}
+
+int DefineDownloadedImageCompatible(int h, const uint16_t *path)
+{
+    struct image im;
+    struct buf b = {0};
+    int x, y, r;
+    if (!get(h))
+        return E_BAD_HANDLE;
+    r = load_bmp(path, &im);
+    if (r)
+        return r;
+    x = (im.w + 7) / 8;
+    y = (im.h + 7) / 8;
+    if (x > 255 || y > 48 || x * y > 1536) {
+        free(im.dot);
+        return E_INVALID_PARAMETER;
+    }
+    putv(&b, 4, 29, '*', x, y);
+    columns(&im, &b);
+    free(im.dot);
+    return send_buf(get(h), &b);
+}
+
+int PrintDownloadedImageCompatible(int h, int scale)
+{
+    CHECK(scale == 0 || scale == 2);
+    return cmd(h, 3, 29, '/', scale == 2 ? 3 : 0);
+}
