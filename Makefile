@@ -1,8 +1,8 @@
 # make test: builds the ESC_SDK stand-in and both parts, then runs the tests under Xvfb.
-# make run:  builds, then starts 001_CSharp's window, printing to ESC_SDK_USB.
+# make run:  builds, then starts 001_CSharp's window, printing to the stand-in printer, whose
+#            bytes land in printed.bin.
 STUBS := $(CURDIR)/stubs
 export LD_LIBRARY_PATH := $(STUBS)$(if $(LD_LIBRARY_PATH),:$(LD_LIBRARY_PATH))
-ESC_SDK_USB ?= $(CURDIR)/printed.bin
 
 build:
 	$(MAKE) -C stubs
@@ -14,7 +14,8 @@ test: build
 	MONO_GC_DEBUG=nursery-canaries xvfb-run -a dotnet test tests/Tests.csproj --no-build
 
 run: build
-	touch "$(ESC_SDK_USB)"
-	ESC_SDK_USB="$(ESC_SDK_USB)" mono 001_CSharp/bin/Debug/net48/CSharp.exe
+	stubs/printer printer.dev printed.bin & pid=$$!; trap "kill $$pid" EXIT; \
+	while [ ! -e printer.dev ]; do sleep 0.1; done; \
+	ESC_SDK_USB="$(CURDIR)/printer.dev" mono 001_CSharp/bin/Debug/net48/CSharp.exe
 
 .PHONY: build test run

@@ -7,11 +7,13 @@
 #include <errno.h>
 #include <fcntl.h>
 #include <iconv.h>
+#include <poll.h>
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <termios.h>
 #include <unistd.h>
 
 #define E_SUCCESS 0
@@ -689,4 +691,131 @@ int PrintDownloadedImageCompatible(int h, int scale)
 {
     CHECK(scale == 0 || scale == 2);
     return cmd(h, 3, 29, '/', scale == 2 ? 3 : 0);
+}
+
+int CutPaper(int h, int mode, int feed)
+{
+    CHECK(IN(mode, 0, 1) && IN(feed, 0, 255));
+    return cmd(h, 4, 29, 'V', mode ? 66 : 65, feed);
+}
+
+int OpenCashDrawer(int h, int pin, int on, int off)
+{
+    CHECK(IN(pin, 0, 1) && IN(on / 2, 0, 255) && IN(off / 2, 0, 255) && on >= 0 && off >= 0);
+    return cmd(h, 5, 27, 'p', pin, on / 2, off / 2);
+}
+
+int SetBuzzer(int h, int enable)
+{
+    CHECK(IN(enable, 0, 1));
+    return cmd(h, 4, 27, 'B', enable, enable);
+}
+
+int ClearBuffer(int h)
+{
+    return cmd(h, 10, 16, 20, 8, 1, 3, 20, 1, 6, 2, 8);
+}
+
+/* Reads up to n reply bytes, waiting at most 1 s for each; stops early after a zero byte when
+ * to_zero is set. Returns how many came. */
+static int reply(struct printer *p, unsigned char *r, int n, int to_zero)
+{
+    int got = 0;
+    while (got < n) {
+        struct pollfd pfd = {p->fd, POLLIN, 0};
+        if (poll(&pfd, 1, 1000) <= 0 || read(p->fd, r + got, 1) != 1)
+            break;
+        if (r[got++] == 0 && to_zero)
+            break;
+    }
+    return got;
+}
+
+/* Discards stale input, then sends a request. */
+static int request(struct printer *p, const void *d, size_t n)
+{
+    tcflush(p->fd, TCIFLUSH);
+    return out(p, d, n);
+}
+
+/* DLE EOT n: one status byte into b. */
+static int status(struct printer *p, int n, unsigned char *b)
+{
+    unsigned char q[3] = {16, 4, (unsigned char)n};
+    int r = request(p, q, 3);
+    return r ? r : reply(p, b, 1, 0) == 1 ? E_SUCCESS : E_NO_REPLY;
+}
+
+int GetPrinterState(int h, uint32_t *state)
+{
+    struct printer *p = get(h);
+    uint32_t s = 0;
+    int n, r;
+    if (!p)
+        return E_BAD_HANDLE;
+    if (!state)
+        return E_INVALID_PARAMETER;
+    for (n = 1; n <= 4; n++) {
+        unsigned char b;
+        if ((r = status(p, n, &b)))
+            return r;
+        s |= (uint32_t)b << (8 * (n - 1));
+    }
+    *state = s;
+    return E_SUCCESS;
+}
+
+int GetCashDrawerState(int h, int *drawer)
+{
+    struct printer *p = get(h);
+    unsigned char b;
+    int r;
+    if (!p)
+        return E_BAD_HANDLE;
+    if (!drawer)
+        return E_INVALID_PARAMETER;
+    if ((r = status(p, 1, &b)))
+        return r;
+    drawer[0] = b >> 2 & 1;
+    return E_SUCCESS;
+}
+
+int GetFirmwareVersion(int h, int *version, int len)
+{
+    struct printer *p = get(h);
+    unsigned char q[3] = {29, 'I', 65}, b[64];
+    int r, n, i, k = 0;
+    if (!p)
+        return E_BAD_HANDLE;
+    if (!version || len < 1)
+        return E_INVALID_PARAMETER;
+    if ((r = request(p, q, 3)))
+        return r;
+    n = reply(p, b, sizeof b, 1);
+    if (n < 2 || b[0] != 95 || b[n - 1] != 0)
+        return E_NO_REPLY;
+    /* The numbers in the text, in order: "2.01" gives 2, 1. */
+    for (i = 1; i < n && k < len; i++) {
+        if (b[i] >= '0' && b[i] <= '9') {
+            int v = 0;
+            while (b[i] >= '0' && b[i] <= '9')
+                v = v * 10 + b[i++] - '0';
+            version[k++] = v;
+        }
+    }
+    return E_SUCCESS;
+}
+
+int DirectIO(int h, const unsigned char *w, int wn, unsigned char *rd, int rn, int *got)
+{
+    struct printer *p = get(h);
+    int r;
+    if (!p)
+        return E_BAD_HANDLE;
+    if (wn < 0 || rn < 0 || (wn > 0 && !w) || (rn > 0 && !rd) || !got)
+        return E_INVALID_PARAMETER;
+    if ((r = request(p, w, (size_t)wn)))
+        return r;
+    *got = rn > 0 ? reply(p, rd, rn, 0) : 0;
+    return rn > 0 && *got == 0 ? E_NO_REPLY : E_SUCCESS;
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ESC_VB.Demo.Printer;
 using Xunit;
 
@@ -9,17 +11,28 @@ namespace Tests
 {
     /// <summary>
     /// A DemoPrinter created and opened on "USB", with ESC_SDK_USB naming a plain temporary file
-    /// that collects the bytes sent.
+    /// that collects the bytes sent, or, with a stand-in printer, the device of stubs/printer,
+    /// which answers and appends what it receives to that file.
     /// </summary>
     sealed class Device : IDisposable
     {
         public readonly string Path = System.IO.Path.GetTempFileName();
         public readonly DemoPrinter Printer = new DemoPrinter();
+        readonly Process standIn;
         int taken;
 
-        public Device()
+        public Device(bool withStandInPrinter = false)
         {
-            Environment.SetEnvironmentVariable("ESC_SDK_USB", Path);
+            string device = Path;
+            if (withStandInPrinter)
+            {
+                device = Path + ".dev";
+                string printer = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/printer");
+                standIn = Process.Start(printer, "\"" + device + "\" \"" + Path + "\"");
+                for (int i = 0; i < 100 && !File.Exists(device); i++)
+                    Thread.Sleep(50);
+            }
+            Environment.SetEnvironmentVariable("ESC_SDK_USB", device);
             Assert.Equal(0, Printer.DemoPrinterCreator("TP805"));
             Assert.Equal(0, Printer.DemoPortOpen("USB"));
         }
@@ -37,6 +50,12 @@ namespace Tests
         {
             Printer.DemoPortClose();
             Printer.DemoPrinterDestroy();
+            if (standIn != null)
+            {
+                standIn.Kill();
+                standIn.WaitForExit();
+                File.Delete(Path + ".dev");
+            }
             File.Delete(Path);
         }
 
