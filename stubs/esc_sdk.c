@@ -14,6 +14,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <termios.h>
+#include <time.h>
 #include <unistd.h>
 
 #define E_SUCCESS 0
@@ -716,14 +717,26 @@ int ClearBuffer(int h)
     return cmd(h, 10, 16, 20, 8, 1, 3, 20, 1, 6, 2, 8);
 }
 
+static long now_ms(void)
+{
+    struct timespec t;
+    clock_gettime(CLOCK_MONOTONIC, &t);
+    return t.tv_sec * 1000L + t.tv_nsec / 1000000;
+}
+
 /* Reads up to n reply bytes, waiting at most 1 s for each; stops early after a zero byte when
- * to_zero is set. Returns how many came. */
+ * to_zero is set. Returns how many came. A signal (the runtime's garbage collector sends them)
+ * only resumes the wait, for what is left of the second. */
 static int reply(struct printer *p, unsigned char *r, int n, int to_zero)
 {
     int got = 0;
     while (got < n) {
         struct pollfd pfd = {p->fd, POLLIN, 0};
-        if (poll(&pfd, 1, 1000) <= 0 || read(p->fd, r + got, 1) != 1)
+        long left = 1000, until = now_ms() + left;
+        int ready;
+        while ((ready = poll(&pfd, 1, (int)left)) < 0 && errno == EINTR && (left = until - now_ms()) > 0)
+            ;
+        if (ready <= 0 || read(p->fd, r + got, 1) != 1)
             break;
         if (r[got++] == 0 && to_zero)
             break;

@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
 using ESC_VB.Demo.Printer;
 using Xunit;
 using static Tests.Device;
@@ -50,7 +53,14 @@ namespace Tests
             int got = 7;
             using (var d = new Device(true))
             {
+                // Collections signal every thread, this one too while it waits in the library: the
+                // wait for more than the one reply byte must still last its second of silence.
+                var collector = new Thread(() => { for (int i = 0; i < 100; i++) { GC.Collect(); Thread.Sleep(5); } });
+                var wait = Stopwatch.StartNew();
+                collector.Start();
                 Assert.Equal(0, d.Printer.DemoDirectIO(B(16, 4, 2), reply, 4, ref got));
+                Assert.InRange(wait.ElapsedMilliseconds, 900, 5000);
+                collector.Join();
                 Assert.Equal(1, got);
                 Assert.Equal(18, reply[0]);
             }
