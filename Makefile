@@ -5,9 +5,9 @@
 STUBS := $(CURDIR)/stubs
 export LD_LIBRARY_PATH := $(STUBS)$(if $(LD_LIBRARY_PATH),:$(LD_LIBRARY_PATH))
 
+# The tests reference both parts, so building them builds everything.
 build:
 	$(MAKE) -C stubs
-	dotnet build 001_CSharp/CSharp.csproj
 	dotnet build tests/Tests.csproj
 
 # nursery-canaries puts guard bytes after each new object, so a native read past an array shows.

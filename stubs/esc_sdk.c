@@ -528,6 +528,15 @@ static void raster(const struct image *im, int step, struct buf *b, int *w, int 
     }
 }
 
+/* Fills in xL xH yL yH at at. */
+static void set_xy(unsigned char *at, int x, int y)
+{
+    at[0] = (unsigned char)(x & 255);
+    at[1] = (unsigned char)(x >> 8);
+    at[2] = (unsigned char)(y & 255);
+    at[3] = (unsigned char)(y >> 8);
+}
+
 int PrintImage(int h, const uint16_t *path, int scale)
 {
     struct image im;
@@ -537,15 +546,10 @@ int PrintImage(int h, const uint16_t *path, int scale)
     r = load_bmp(path, &im);
     if (r)
         return r;
-    putv(&b, 4, 29, 'v', '0', scale == 2 ? 3 : 0);
-    putv(&b, 4, 0, 0, 0, 0);
+    putv(&b, 8, 29, 'v', '0', scale == 2 ? 3 : 0, 0, 0, 0, 0);
     raster(&im, scale == 1 ? 2 : 1, &b, &w, &height);
     free(im.dot);
-    w = (w + 7) / 8;
-    b.p[4] = (unsigned char)(w & 255);
-    b.p[5] = (unsigned char)(w >> 8);
-    b.p[6] = (unsigned char)(height & 255);
-    b.p[7] = (unsigned char)(height >> 8);
+    set_xy(b.p + 4, (w + 7) / 8, height);
     return send_buf(get(h), &b);
 }
 
@@ -577,10 +581,7 @@ static int define_raster(int h, const uint16_t *path, unsigned char *head, int h
         return e;
     raster(&im, 1, &r, &w, &height);
     free(im.dot);
-    head[6] = (unsigned char)(w & 255);
-    head[7] = (unsigned char)(w >> 8);
-    head[8] = (unsigned char)(height & 255);
-    head[9] = (unsigned char)(height >> 8);
+    set_xy(head + 6, w, height);
     p = headlen + (int)r.n;
     putv(&b, 7, 29, '8', 'L', p & 255, p >> 8 & 255, p >> 16 & 255, p >> 24 & 255);
     put(&b, head, (size_t)headlen);
