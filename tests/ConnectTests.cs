@@ -14,6 +14,7 @@ namespace Tests
         {
             string device = Path.GetTempFileName();
             var printer = new DemoPrinter();
+            var other = new DemoPrinter();
             try
             {
                 Assert.Equal(-6, printer.DemoPortOpen("USB"));
@@ -29,9 +30,14 @@ namespace Tests
                 Assert.Equal(0, printer.DemoPrinterDestroy());
                 Environment.SetEnvironmentVariable("ESC_SDK_USB", device);
                 Assert.Equal(-6, printer.DemoPortOpen("USB"));
+
+                // Another printer now gets the freed handle; the destroyed one must not reach it.
+                Assert.Equal(0, other.DemoPrinterCreator("TP805"));
+                Assert.Equal(-6, printer.DemoPortOpen("USB"));
             }
             finally
             {
+                other.DemoPrinterDestroy();
                 File.Delete(device);
             }
         }

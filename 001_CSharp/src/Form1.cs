@@ -249,6 +249,7 @@ namespace CSharp
             if (0 != res)
             {
                 MessageBox.Show("Usb device not found.");
+                esc_dll.PrinterDestroy(printerPt.printer);
                 return;
             }
 

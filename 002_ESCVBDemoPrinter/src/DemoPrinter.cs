@@ -21,8 +21,8 @@ namespace ESC_VB.Demo.Printer
         public const CallingConvention callType = CallingConvention.StdCall;
 
         /// <summary>
-        /// Starts as IntPtr.Zero. It is set only by DemoPrinterCreator and is shared by every
-        /// wrapper below.
+        /// Starts as IntPtr.Zero. It is set by DemoPrinterCreator, cleared by DemoPrinterDestroy and
+        /// shared by every wrapper below.
         /// </summary>
         IntPtr printer;
        
@@ -402,12 +402,18 @@ namespace ESC_VB.Demo.Printer
         /// <summary>
         /// Fills the shared handle field through ref. Every other Demo method passes this field, so
         /// they all act on whichever printer was created last. Calling this twice without
-        /// DemoPrinterDestroy replaces the old handle, and the old one is never destroyed from
-        /// here.
+        /// DemoPrinterDestroy replaces the old handle, and the old one is destroyed once the new
+        /// one has been created.
         /// </summary>
         public int DemoPrinterCreator(string name)
         {
-            return PrinterCreator(ref printer, name);
+            IntPtr old = printer;
+            int res = PrinterCreator(ref printer, name);
+            if (0 == res && old != IntPtr.Zero)
+            {
+                PrinterDestroy(old);
+            }
+            return res;
         }
 
         /// <summary>
@@ -425,13 +431,17 @@ namespace ESC_VB.Demo.Printer
         }
 
         /// <summary>
-        /// The handle is passed by value, so this field keeps its old value even after a successful
-        /// destroy. A later DemoPortOpen would pass the != IntPtr.Zero check with the stale
-        /// pointer.
+        /// The handle is passed by value, so this field is cleared here after a successful
+        /// destroy. A later DemoPortOpen then returns -6 instead of passing the stale handle.
         /// </summary>
         public int DemoPrinterDestroy()
         {
-            return PrinterDestroy(printer);
+            int res = PrinterDestroy(printer);
+            if (0 == res)
+            {
+                printer = IntPtr.Zero;
+            }
+            return res;
         }
 
         public int DemoPortClose()
