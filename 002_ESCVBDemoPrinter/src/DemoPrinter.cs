@@ -471,10 +471,7 @@ namespace ESC_VB.Demo.Printer
         /// </summary>
         public int DemoPrintText(string text, int alignment, int attribute, int textsize)
         {
-            Byte[] byteText;
-            byteText = System.Text.Encoding.Unicode.GetBytes(text + "\0");
-
-            return PrintText(printer, byteText, alignment, attribute, textsize);
+            return PrintText(printer, Encoding.Unicode.GetBytes(text + "\0"), alignment, attribute, textsize);
         }
 
         /// <summary>
@@ -483,10 +480,7 @@ namespace ESC_VB.Demo.Printer
         /// </summary>
         public int DemoPrintTextS(string text)
         {
-            Byte[] byteText;
-            byteText = System.Text.Encoding.Unicode.GetBytes(text + "\0");
-
-            return PrintTextS(printer, byteText);
+            return PrintTextS(printer, Encoding.Unicode.GetBytes(text + "\0"));
         }
 
         public int DemoPrintBarCode(int bcType, string bcData, int width, int height, int alignment, int hriPosition)
@@ -706,7 +700,6 @@ namespace ESC_VB.Demo.Printer
         {
             int ret;
             uint tmpState = 0;
-            ret = E_SUCCESS;
 
             ret = GetPrinterState(printer, ref tmpState);
             if (E_SUCCESS == ret)
@@ -743,7 +736,6 @@ namespace ESC_VB.Demo.Printer
                 return E_INVALID_PARAMETER;
             }
 
-            tmpReaded = 0;
             // The write length always comes from writedata.Length, so the native side never reads
             // past the array. readnum is passed as given and is not checked against
             // readdata.Length, so the caller must keep readnum no larger than the buffer. A null
