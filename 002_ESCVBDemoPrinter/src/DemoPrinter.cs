@@ -409,7 +409,7 @@ namespace ESC_VB.Demo.Printer
         {
             IntPtr old = printer;
             int res = PrinterCreator(ref printer, name);
-            if (0 == res && old != IntPtr.Zero)
+            if (E_SUCCESS == res && old != IntPtr.Zero)
             {
                 PrinterDestroy(old);
             }
@@ -437,7 +437,7 @@ namespace ESC_VB.Demo.Printer
         public int DemoPrinterDestroy()
         {
             int res = PrinterDestroy(printer);
-            if (0 == res)
+            if (E_SUCCESS == res)
             {
                 printer = IntPtr.Zero;
             }
